@@ -51,25 +51,6 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
 
     #region PageEvents
 
-    //Call to the current profile(to avoid cs1061 compilation error)
-    protected new System.Web.Profile.DefaultProfile Profile
-    {
-        get
-        {
-            return ((System.Web.Profile.DefaultProfile)(this.Context.Profile));
-        }
-    }
-        /// <summary>
-        /// Call to the current application instance(to avoid cs1061 compilation error)
-        /// </summary>
-        protected new ASP.global_asax ApplicationInstance
-        {
-            get
-            {
-                return ((ASP.global_asax)(this.Context.ApplicationInstance));
-            }
-        }
-
     /// <summary>
     /// Page Load Event
     /// </summary>
