@@ -476,10 +476,10 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
                 string sdd2 = sEndDate.Substring(0, sEndDate.IndexOf("-"));
                 string sMM2 = sEndDate.Substring(sEndDate.IndexOf("-") + 1, 2);
                 string syyyy2 = sEndDate.Substring(sEndDate.LastIndexOf("-") + 1);
-                // The order bound here, non-admin users lose Modify and Cancel once the end date
-                // is before the current time of day, while admins keep them for the whole end
+                // Built as year, month, day; non-admin users lose Modify and Cancel once the end
+                // date is before the current time of day, while admins keep them for the whole end
                 // date, because the admin check compares dates only.
-                DateTime EndDate = new DateTime(Convert.ToInt32(syyyy2), Convert.ToInt32(sdd2), Convert.ToInt32(sMM2));
+                DateTime EndDate = new DateTime(Convert.ToInt32(syyyy2), Convert.ToInt32(sMM2), Convert.ToInt32(sdd2));
 
                 if (GenericConfigManager.IsAdminUser)
                 {
