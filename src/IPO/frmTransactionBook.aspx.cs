@@ -1079,18 +1079,13 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
     }
     protected void ddlSubBroker_SelectedIndexChange(object sender, EventArgs e)
     {
-        // Visible is set here, while other handlers show and hide the same fields by style.
-        if (this.ddlSubBroker.SelectedValue == "2")
-        {
-            this.lblSubBroker.Visible = true;
-            this.txtSubBroker.Visible = true;
-
-        }
-        else
-        {
-            this.lblSubBroker.Visible = false;
-            this.txtSubBroker.Visible = false;
-        }
+        // The fields are shown and hidden by style, as the other handlers do, since they start
+        // hidden by style.
+        string sDisplay = this.ddlSubBroker.SelectedValue == "2" ? "block" : "none";
+        this.lblSubBroker.Style.Add("display", sDisplay);
+        this.txtSubBroker.Style.Add("display", sDisplay);
+        this.lblSubBrokerCode.Style.Add("display", sDisplay);
+        this.txtSubBrokerCode.Style.Add("display", sDisplay);
     }
     protected void btnClear_Click(object sender, EventArgs e)
     {
@@ -1342,6 +1337,8 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
         //Disable ExportConfirmed if not Confirm.
         try
         {
+            // The export right is read again here, since the field is set on the first load only.
+            bIsAllowedCBExport = GenericConfigManager.IsAdminUser && ACLManager.IsACLAllowed((int)ACLManager.BondUserFormsACLIndex.BondTransactionExportConfirmedBids);
             if (bIsAllowedCBExport)
             {
                 // Confirmed and All show the confirmed-bids export; Pending, Cancelled and
