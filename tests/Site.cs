@@ -85,7 +85,7 @@ public class Site
             if (select.Groups[1].Value.Contains("disabled=")) continue;
             Match option = Regex.Match(select.Groups[2].Value, "<option selected=\"selected\" value=\"([^\"]*)\"");
             if (!option.Success) option = Regex.Match(select.Groups[2].Value, "<option[^>]* value=\"([^\"]*)\"");
-            form[Attr("<" + select.Groups[1].Value, "name")] = WebUtility.HtmlDecode(option.Groups[1].Value);
+            form[Attr(" " + select.Groups[1].Value, "name")] = WebUtility.HtmlDecode(option.Groups[1].Value);
         }
         return form;
     }

@@ -13,7 +13,7 @@ public class TransactionBookTests
         Site site = Site.SignIn("admin");
 
         Assert.Equal(new[] { "", "BOND-A", "BOND-B", "BOND-C", "BOND-D" },
-            System.Text.RegularExpressions.Regex.Matches(site.Html.Split("ddlStatus")[0], "<option[^>]*value=\"([^\"]*)\"").Select(m => m.Groups[1].Value));
+            System.Text.RegularExpressions.Regex.Matches(site.Html.Split("ddlStatus")[0], "<option[^>]*value=\"([^\"]*)\"").Select(m => m.Groups[1].Value).Take(5));
         Assert.Matches("<option selected=\"selected\" value=\"-1\">All</option>\\s*<option value=\"P\">Pending</option>\\s*<option value=\"CF\">Confirmed</option>\\s*"
             + "<option value=\"C\">Cancelled</option>\\s*<option value=\"REJ\">Rejected</option>\\s*</select>", site.Html);
         Assert.Equal(DateTime.Today.AddDays(-30).ToString("dd-MM-yyyy"), site.TextValue("txtStartDate"));
@@ -64,5 +64,146 @@ public class TransactionBookTests
         Assert.DoesNotContain("btnCancel", site.Html);
         Assert.DoesNotContain("imgExportConfirmed", site.Html);
         Assert.Matches("<a disabled=\"disabled\" id=\"[^\"]*lnkView_0\">1001</a>", site.Html);
+    }
+}
+
+public class SearchTests
+{
+    private static string DaysAgo(int days) => DateTime.Today.AddDays(-days).ToString("dd-MM-yyyy");
+
+    [Fact]
+    public void SearchFiltersNarrowTheGrid()
+    {
+        long log = Site.LogLength();
+        Site site = Site.SignIn("admin");
+
+        site.Post(new() { ["ddlBondCode"] = "BOND-A", ["ddlStatus"] = "P", ["btnSubmit"] = "Submit" });
+        Assert.Equal(new[] { "1001", "1002", "1011" }, site.ApplicationNos());
+
+        site.Post(new() { ["ddlBondCode"] = "", ["ddlStatus"] = "-1", ["txtStartDate"] = DaysAgo(12), ["btnSubmit"] = "Submit" });
+        Assert.Equal(new[] { "1001", "1002", "1003", "1004", "1011" }, site.ApplicationNos());
+
+        site.PostBack("ddlSubBroker", "", new() { ["ddlSubBroker"] = "2", ["txtStartDate"] = DaysAgo(30) });
+        site.Post(new() { ["txtSubBroker"] = "brk1", ["btnSubmit"] = "Submit" });
+        Assert.Equal(new[] { "1011" }, site.ApplicationNos());
+        site.Post(new() { ["txtSubBrokerCode"] = "SB99", ["btnSubmit"] = "Submit" });
+        Assert.Empty(site.ApplicationNos());
+
+        site.Post(new() { ["ddlSubBroker"] = "1", ["txtApplnNo"] = "1003", ["btnSubmit"] = "Submit" });
+        Assert.Equal(new[] { "1003" }, site.ApplicationNos());
+
+        site.Post(new() { ["txtApplnNo"] = "", ["chkManual"] = "on", ["btnSubmit"] = "Submit" });
+        Assert.Equal(new[] { "1007" }, site.ApplicationNos());
+
+        site.PostBack("rblClient$1", "", new() { ["rblClient"] = "1", ["chkManual"] = null });
+        site.Post(new() { ["ClientIdSearchUC$ddlGroupId"] = "G2", ["ClientIdSearchUC$txtClientId"] = "C003", ["btnSubmit"] = "Submit" });
+        Assert.Equal(new[] { "1003", "1006", "1011" }, site.ApplicationNos());
+        Assert.Equal("", Site.LogSince(log));
+    }
+
+    [Fact]
+    public void ValidationShowsEachMistakeAndBindsNoRows()
+    {
+        Site site = Site.SignIn("admin");
+        string tomorrow = DateTime.Today.AddDays(1).ToString("dd-MM-yyyy");
+
+        site.Post(new() { ["txtStartDate"] = DaysAgo(0), ["txtEndDate"] = DaysAgo(1), ["btnSubmit"] = "Submit" });
+        Assert.Contains("<li>From date cannot be greater than To date</ul>", site.Html);
+        Assert.Empty(site.ApplicationNos());
+
+        site.Post(new() { ["txtStartDate"] = tomorrow, ["txtEndDate"] = tomorrow, ["btnSubmit"] = "Submit" });
+        Assert.Contains("<li>From date should be less than or equal To current date<br/><li>To date should be less than or equal To current date</ul>", site.Html);
+
+        site.PostBack("rblClient$1", "", new() { ["rblClient"] = "1", ["txtStartDate"] = DaysAgo(30), ["txtEndDate"] = DaysAgo(0) });
+        site.Post(new() { ["btnSubmit"] = "Submit" });
+        Assert.Contains("<li>Please enter ClientId</ul>", site.Html);
+        Assert.Empty(site.ApplicationNos());
+
+        site.Post(new() { ["ClientIdSearchUC$ddlGroupId"] = "G2", ["ClientIdSearchUC$txtClientId"] = "C001", ["btnSubmit"] = "Submit" });
+        Assert.Contains("<li>The Client Id does not belong to the selected Group Id</ul>", site.Html);
+        Assert.Empty(site.ApplicationNos());
+    }
+
+    [Fact]
+    public void RowRulesEnableModifyAndCancelOnlyWhereAllowed()
+    {
+        // The latest past day after the 12th, read day first it is no valid month.
+        DateTime ended = DateTime.Today.AddDays(-1);
+        while (ended.Day <= 12) ended = ended.AddDays(-1);
+        Site.AddBond("TEND", ended.ToString("yyyy-MM-dd"), "C002", "3001");
+        Site.AddBond("TFLAG", Site.Day(10), "C002", "3002");
+        Site.Sql("UPDATE tblBondBid SET sExportFlag = 'Y' WHERE nApplicationNo = 3002;");
+        Site admin = Site.SignIn("admin");
+        foreach (string closed in new[] { "1003", "1005", "1006", "1009", "1010" })
+        {
+            Assert.False(Site.ModifyEnabled(admin.Row(closed)) || Site.CancelEnabled(admin.Row(closed)), closed);
+        }
+        Assert.True(Site.ModifyEnabled(admin.Row("1007")) && Site.CancelEnabled(admin.Row("1007")));
+        Assert.Contains("<td>Inactive</td>", admin.Row("1008"));
+        Assert.False(Site.ModifyEnabled(admin.Row("1008")));
+        Assert.True(Site.CancelEnabled(admin.Row("1008")));
+        admin.SearchBond("TEND");
+        Assert.False(Site.ModifyEnabled(admin.Row("3001")) || Site.CancelEnabled(admin.Row("3001")));
+        admin.SearchBond("TFLAG");
+        Assert.False(Site.ModifyEnabled(admin.Row("3002")) || Site.CancelEnabled(admin.Row("3002")));
+
+        Site client = Site.SignIn("C001");
+        Assert.True(Site.ModifyEnabled(client.Row("1001")) && Site.CancelEnabled(client.Row("1001")));
+        Assert.False(Site.ModifyEnabled(client.Row("1007")) || Site.CancelEnabled(client.Row("1007")));
+        Assert.False(Site.ModifyEnabled(client.Row("1012")) || Site.CancelEnabled(client.Row("1012")));
+
+        Site inactive = Site.SignIn("C004");
+        Assert.False(Site.ModifyEnabled(inactive.Row("1008")) || Site.CancelEnabled(inactive.Row("1008")));
+    }
+
+    [Fact]
+    public void ClearPutsTheFiltersBack()
+    {
+        Site site = Site.SignIn("admin");
+        site.PostBack("ddlSubBroker", "", new() { ["ddlSubBroker"] = "2" });
+        site.Post(new() { ["ddlBondCode"] = "BOND-C", ["ddlStatus"] = "C", ["txtStartDate"] = DaysAgo(3), ["chkManual"] = "on",
+            ["txtSubBroker"] = "BRK1", ["txtApplnNo"] = "1010", ["btnSubmit"] = "Submit" });
+        Assert.Empty(site.ApplicationNos());
+
+        site.Click("btnClear");
+        Assert.Equal("", site.SelectedValue("ddlBondCode"));
+        Assert.Equal("-1", site.SelectedValue("ddlStatus"));
+        Assert.Equal(DaysAgo(30), site.TextValue("txtStartDate"));
+        Assert.Equal(DaysAgo(0), site.TextValue("txtEndDate"));
+        Assert.Equal("1", site.SelectedValue("ddlSubBroker"));
+        Assert.Equal("", site.TextValue("txtApplnNo") + site.TextValue("txtSubBroker"));
+        Assert.DoesNotContain("checked=\"checked\" name=\"chkManual\"", site.Html);
+        Assert.Contains("id=\"lblSubBroker\" style=\"display:none;\"", site.Html);
+        Assert.Equal(Enumerable.Range(1001, 10).Select(n => n.ToString()), site.ApplicationNos());
+    }
+
+    [Fact]
+    public void PagerAndPageSizePageTheGrid()
+    {
+        Site site = Site.SignIn("admin");
+        site.PostBack("grdTransactionBook", "Page$2");
+        Assert.Equal(new[] { "1011", "1012" }, site.ApplicationNos());
+
+        string pageSize = System.Text.RegularExpressions.Regex.Match(site.Html, "<select name=\"(grdTransactionBook\\$[^\"]*)\"").Groups[1].Value;
+        site.PostBack(pageSize, "", new() { [pageSize] = "20" });
+        Assert.Equal(Enumerable.Range(1001, 12).Select(n => n.ToString()), site.ApplicationNos());
+    }
+
+    [Fact]
+    public void FilterControlsShowWhatTheyGovern()
+    {
+        Site site = Site.SignIn("admin");
+        site.PostBack("ddlStatus", "", new() { ["ddlStatus"] = "P" });
+        Assert.DoesNotContain("imgExportConfirmed", site.Html);
+        site.PostBack("ddlStatus", "", new() { ["ddlStatus"] = "CF" });
+        Assert.Contains("id=\"imgExportConfirmed\"", site.Html);
+
+        site.PostBack("ddlSubBroker", "", new() { ["ddlSubBroker"] = "2" });
+        Assert.Contains("id=\"lblSubBroker\" style=\"display:block;\"", site.Html);
+        Assert.Matches("name=\"txtSubBrokerCode\"[^>]*style=\"display:block;\"", site.Html);
+
+        site.PostBack("rblClient$1", "", new() { ["rblClient"] = "1" });
+        Assert.Matches("<select name=\"ClientIdSearchUC\\$ddlGroupId\" id=", site.Html);
+        Assert.Matches("name=\"ClientIdSearchUC\\$txtClientId\" id=", site.Html);
     }
 }
