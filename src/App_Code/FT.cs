@@ -111,6 +111,16 @@ namespace FT
             base.OnInit(e);
         }
 
+        // Under Mono the abort that Response.End raises is at times lost in a page's nested catch
+        // blocks, and the page would render after a file it sent; a file's content type stops that.
+        protected override void Render(HtmlTextWriter writer)
+        {
+            if (Response.ContentType == "text/html")
+            {
+                base.Render(writer);
+            }
+        }
+
         public string IMAGESFolder
         {
             get { return ResolveUrl("~/Images/"); }
