@@ -7,6 +7,8 @@ using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 // Drives the site started by start.sh as a browser would, and reaches its database with sqlite3.
 public class Site
 {
@@ -66,7 +68,7 @@ public class Site
     {
         Response = response;
         string body = response.Content.ReadAsStringAsync().Result;
-        if (body.Contains("<form")) Html = body;
+        if (response.Content.Headers.ContentDisposition == null) Html = body;
         return body;
     }
 
@@ -85,6 +87,7 @@ public class Site
             if (select.Groups[1].Value.Contains("disabled=")) continue;
             Match option = Regex.Match(select.Groups[2].Value, "<option selected=\"selected\" value=\"([^\"]*)\"");
             if (!option.Success) option = Regex.Match(select.Groups[2].Value, "<option[^>]* value=\"([^\"]*)\"");
+            if (!option.Success) continue;
             form[Attr(" " + select.Groups[1].Value, "name")] = WebUtility.HtmlDecode(option.Groups[1].Value);
         }
         return form;

@@ -207,3 +207,84 @@ public class SearchTests
         Assert.Matches("name=\"ClientIdSearchUC\\$txtClientId\" id=", site.Html);
     }
 }
+
+public class BidActionTests
+{
+    [Fact]
+    public void CancelCancelsExactlyTheCheckedBids()
+    {
+        Site.AddBond("TCAN", Site.Day(10), "C002", "2001", "2002", "2003");
+        Site site = Site.SignIn("C002");
+        site.SearchBond("TCAN");
+        site.Click("btnCancel");
+        Assert.Equal("P P P", Site.Sql("SELECT group_concat(sBidStatusCode, ' ') FROM tblBondBid WHERE sBondCode = 'TCAN';"));
+
+        site.Post(new() { [site.CheckBoxName("2001")] = "on", [site.CheckBoxName("2003")] = "on", ["btnCancel"] = "Cancel" });
+        Assert.Equal("C P C", Site.Sql("SELECT group_concat(sBidStatusCode, ' ') FROM tblBondBid WHERE sBondCode = 'TCAN' ORDER BY nApplicationNo;"));
+        Assert.Contains("<td>Cancelled</td>", site.Row("2001"));
+        Assert.False(Site.ModifyEnabled(site.Row("2003")) || Site.CancelEnabled(site.Row("2003")));
+        Assert.True(Site.ModifyEnabled(site.Row("2002")) && Site.CancelEnabled(site.Row("2002")));
+
+        site.Post(new() { ["txtApplnNo"] = "9999", ["btnSubmit"] = "Submit" });
+        Assert.Matches("name=\"btnCancel\"[^>]* disabled=\"disabled\"", site.Html);
+    }
+
+    [Fact]
+    public void ViewAndModifyOpenTheClickedBidOnTheSecondPage()
+    {
+        Site site = Site.SignIn("admin");
+        site.PostBack("grdTransactionBook", "Page$2");
+        string bid = site.PostBack(site.LinkTarget("1012", "lnkView"));
+        Assert.EndsWith("/IPO/frmBondBidTransactionNew.aspx?BondCode=BOND-B&ApplicationNo=1012&BidMode=3", site.Response.RequestMessage.RequestUri.ToString());
+        Assert.Contains("<span id=\"lblMode\">View</span>", bid);
+        Assert.Contains("<td>1012</td><td>BOND-B</td>", bid);
+
+        site.Get("/IPO/frmTransactionBook.aspx");
+        site.PostBack("grdTransactionBook", "Page$2");
+        bid = site.PostBack(site.LinkTarget("1011", "lnkModify"));
+        Assert.EndsWith("?BondCode=BOND-A&ApplicationNo=1011&BidMode=2", site.Response.RequestMessage.RequestUri.ToString());
+        Assert.Contains("<span id=\"lblMode\">Modify</span>", bid);
+        Assert.Contains("<td>1011</td><td>BOND-A</td>", bid);
+    }
+}
+
+public class ExportTests
+{
+    [Fact]
+    public void ExcelHoldsEveryRowOfTheSearch()
+    {
+        Site site = Site.SignIn("admin");
+        string sheet = site.ClickImage("imgExcel");
+
+        Assert.Equal("TransactionBook_" + DateTime.Now.ToString("ddMMMyyyy") + ".xls", site.Response.Content.Headers.ContentDisposition.FileName);
+        foreach (int applnNo in Enumerable.Range(1001, 12)) Assert.Contains(">" + applnNo + "</td>", sheet);
+        Assert.DoesNotContain(">1013<", sheet);
+        Assert.DoesNotContain("chkCancel", sheet);
+        Assert.DoesNotContain("lnkModify", sheet);
+        Assert.DoesNotContain("lnkView", sheet);
+        Assert.DoesNotContain("Issue End Date", sheet);
+        Assert.Matches("<img id=\"imgPrint\" onclick=\"window.print\\(\\);\"", site.Html);
+    }
+
+    [Fact]
+    public void ExportConfirmedSendsAndKeepsTheNewConfirmedBidsOnce()
+    {
+        Site.AddBond("TEXP", Site.Day(10), "C003", "4001:CF", "4002:CF", "4003");
+        Site site = Site.SignIn("admin");
+        site.SearchBond("TEXP");
+        string csv = site.ClickImage("imgExportConfirmed");
+
+        string name = site.Response.Content.Headers.ContentDisposition.FileName;
+        Assert.Matches("^BondConfirmedBidsCSV_\\d{4}_\\d{4}\\.csv$", name);
+        string[] lines = csv.Trim().Split('\n');
+        Assert.Equal(3, lines.Length);
+        Assert.StartsWith("nApplicationNo,sBondCode,sClientId,sClientName,", lines[0]);
+        Assert.StartsWith("4001,TEXP,C003,Chen Li,", lines[1]);
+        Assert.StartsWith("4002,TEXP,C003,Chen Li,", lines[2]);
+        Assert.Equal(csv, System.IO.File.ReadAllText(System.IO.Path.Combine(Site.SrcFolder, "Files", "IPO", "Bond", "Export", "Transaction", name)));
+        Assert.Equal("Y Y N", Site.Sql("SELECT group_concat(sExportFlag, ' ') FROM tblBondBid WHERE sBondCode = 'TEXP' ORDER BY nApplicationNo;"));
+
+        site.ClickImage("imgExportConfirmed");
+        Assert.Contains("No Records Found to export", site.Html);
+    }
+}
