@@ -75,6 +75,24 @@ namespace FT
             }
         }
 
+        /// <summary>
+        /// The query's result as a response; a failure is logged under sSource
+        /// </summary>
+        public static GenericResponse GetResponse(string sSource, string sConString, string sSql, params object[] oParams)
+        {
+            GenericResponse GenericResponse = new GenericResponse();
+            try
+            {
+                GenericResponse.ResponseDataset = GetDataSet(sConString, sSql, oParams);
+                GenericResponse.ResponseStatus = true;
+            }
+            catch (Exception ex)
+            {
+                FT.GenericBL.ErrorLog.WriteLog(sSource, "GetResponse", FT.GenericBL.GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+            }
+            return GenericResponse;
+        }
+
         public static int Execute(string sConString, string sSql, params object[] oParams)
         {
             using (SqliteConnection con = new SqliteConnection(sConString))

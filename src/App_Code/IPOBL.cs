@@ -25,17 +25,7 @@ namespace FT.IPOBL
         /// </summary>
         public static GenericResponse GetOrderStatus(string sConString)
         {
-            GenericResponse GenericResponse = new GenericResponse();
-            try
-            {
-                GenericResponse.ResponseDataset = DataAccess.GetDataSet(sConString, "SELECT sBidStatusCode, sBidStatus FROM tblBidStatus ORDER BY nOrder");
-                GenericResponse.ResponseStatus = true;
-            }
-            catch (Exception ex)
-            {
-                ErrorLog.WriteLog("IPOCommonMethods", "GetOrderStatus", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
-            }
-            return GenericResponse;
+            return DataAccess.GetResponse("IPOCommonMethods.GetOrderStatus", sConString, "SELECT sBidStatusCode, sBidStatus FROM tblBidStatus ORDER BY nOrder");
         }
 
         /// <summary>
@@ -77,28 +67,18 @@ namespace FT.IPOBL
             bool bManualOnly, string sUserId, string sUserGroupId, int iUserType, int iSubBrokerType, string sSubBroker,
             string sSubBrokerCode, string sApplnNo, string sClientId, string sGroupId, bool bGroupOnly)
         {
-            GenericResponse GenericResponse = new GenericResponse();
-            try
-            {
-                GenericResponse.ResponseDataset = DataAccess.GetDataSet(sConString,
-                    "SELECT b.nApplicationNo, b.sBondCode, b.nQty, b.nPrice, b.nPaymentMode, b.sChequeNo, b.sBidStatusCode, b.sClientId,"
-                    + " u.sClientName, u.nStatus AS nClientStatus, strftime('%d/%m/%Y', b.dtBidDate) AS dtBidDate, u.sGroupId, b.sBrokerCode,"
-                    + " b.sSubBrokerCode, b.sEnteredBy, b.sDPId, b.sBeneficiaryId, b.sExportFlag, b.sConfirmFlag,"
-                    + " strftime('%d/%m/%Y', d.dtEndDate) AS dtEndDate, strftime('%d/%m/%Y', d.dtStartDate) AS dtStartDate, b.bExternal,"
-                    + " b.sConfirmationNo, b.sRejectionRemarks, b.bManual, strftime('%d/%m/%Y', d.dtEndDate) AS EndDate"
-                    + sBidFilter
-                    + " AND (@p8 = '-1' OR b.sBidStatusCode = @p8)"
-                    + " AND (@p9 <> 2 OR (b.sSubBrokerCode <> '' AND (@p10 = '' OR b.sBrokerCode = @p10) AND (@p11 = '' OR b.sSubBrokerCode = @p11)))"
-                    + " ORDER BY b.nApplicationNo",
-                    ToSqlDate(sStartDate), ToSqlDate(sEndDate), sBondCode, bManualOnly ? 1 : 0, sApplnNo, bGroupOnly ? 1 : 0, sClientId, sGroupId,
-                    sStatus, iSubBrokerType, sSubBroker, sSubBrokerCode);
-                GenericResponse.ResponseStatus = true;
-            }
-            catch (Exception ex)
-            {
-                ErrorLog.WriteLog("BondsTransaction", "GetOrderBook", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
-            }
-            return GenericResponse;
+            return DataAccess.GetResponse("BondsTransaction.GetOrderBook", sConString,
+                "SELECT b.nApplicationNo, b.sBondCode, b.nQty, b.nPrice, b.nPaymentMode, b.sChequeNo, b.sBidStatusCode, b.sClientId,"
+                + " u.sClientName, u.nStatus AS nClientStatus, strftime('%d/%m/%Y', b.dtBidDate) AS dtBidDate, u.sGroupId, b.sBrokerCode,"
+                + " b.sSubBrokerCode, b.sEnteredBy, b.sDPId, b.sBeneficiaryId, b.sExportFlag, b.sConfirmFlag,"
+                + " strftime('%d/%m/%Y', d.dtEndDate) AS dtEndDate, strftime('%d/%m/%Y', d.dtStartDate) AS dtStartDate, b.bExternal,"
+                + " b.sConfirmationNo, b.sRejectionRemarks, b.bManual, strftime('%d/%m/%Y', d.dtEndDate) AS EndDate"
+                + sBidFilter
+                + " AND (@p8 = '-1' OR b.sBidStatusCode = @p8)"
+                + " AND (@p9 <> 2 OR (b.sSubBrokerCode <> '' AND (@p10 = '' OR b.sBrokerCode = @p10) AND (@p11 = '' OR b.sSubBrokerCode = @p11)))"
+                + " ORDER BY b.nApplicationNo",
+                ToSqlDate(sStartDate), ToSqlDate(sEndDate), sBondCode, bManualOnly ? 1 : 0, sApplnNo, bGroupOnly ? 1 : 0, sClientId, sGroupId,
+                sStatus, iSubBrokerType, sSubBroker, sSubBrokerCode);
         }
 
         /// <summary>

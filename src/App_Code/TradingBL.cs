@@ -1,7 +1,3 @@
-using System;
-
-using FT.GenericBL;
-
 namespace FT.TradingBL
 {
     public static class Bond
@@ -11,17 +7,7 @@ namespace FT.TradingBL
         /// </summary>
         public static GenericResponse GetBondCodes(string sConString)
         {
-            GenericResponse GenericResponse = new GenericResponse();
-            try
-            {
-                GenericResponse.ResponseDataset = DataAccess.GetDataSet(sConString, "SELECT sBondCode FROM tblBond ORDER BY sBondCode");
-                GenericResponse.ResponseStatus = true;
-            }
-            catch (Exception ex)
-            {
-                ErrorLog.WriteLog("Bond", "GetBondCodes", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
-            }
-            return GenericResponse;
+            return DataAccess.GetResponse("Bond.GetBondCodes", sConString, "SELECT sBondCode FROM tblBond ORDER BY sBondCode");
         }
     }
 }

@@ -22,7 +22,6 @@ public partial class UserControls_ClientIdSearch : UserControl
 
     public bool Enabled
     {
-        get { return txtClientId.Enabled; }
         set
         {
             ddlGroupId.Enabled = value;
