@@ -114,6 +114,9 @@ public class SearchTests
         site.Post(new() { ["txtStartDate"] = tomorrow, ["txtEndDate"] = tomorrow, ["btnSubmit"] = "Submit" });
         Assert.Contains("<li>From date should be less than or equal To current date<br/><li>To date should be less than or equal To current date</ul>", site.Html);
 
+        site.Post(new() { ["txtStartDate"] = "31-02-2026", ["btnSubmit"] = "Submit" });
+        Assert.Contains("<li>Please enter From and To dates as dd-mm-yyyy</ul>", site.Html);
+
         site.PostBack("rblClient$1", "", new() { ["rblClient"] = "1", ["txtStartDate"] = DaysAgo(30), ["txtEndDate"] = DaysAgo(0) });
         site.Post(new() { ["btnSubmit"] = "Submit" });
         Assert.Contains("<li>Please enter ClientId</ul>", site.Html);

@@ -914,6 +914,9 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
         catch (Exception ex)
         {
             ErrorLog.WriteLog("frmIPOList.aspx", "cvIPOTransaction_ServerValidate", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+            // A From or To date that is not dd-mm-yyyy fails the validation.
+            args.IsValid = false;
+            ShowCustomizedErrorMessage("<br/><li>Please enter From and To dates as dd-mm-yyyy", this.Page, this.GetType());
         }
     }
     #endregion
@@ -1244,12 +1247,6 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
                                                             sGroupId,
                                                             bGroupOnly);
                 }
-                // The value passed is the first cell of the second result table; the status update
-                // runs before the file is built.
-                BondsTransaction.UpdateConfirmedOrdersStatus(
-                        SessionManager.GetLoggedinUser.UserInfo.IPOWEBConString, 
-                        Convert.ToString(GenericResponse.ResponseDataset.Tables[1].Rows[0][0]));
-                
             }
 
             if (GenericResponse.ResponseDataset != null && GenericResponse.ResponseStatus)
@@ -1258,7 +1255,8 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
                 {
                     // No file is written and an error message is shown when there are no confirmed
                     // rows.
-                    DownloadCSVFile(GenericResponse.ResponseDataset.Tables[0]);
+                    // The application numbers are the first cell of the second result table.
+                    DownloadCSVFile(GenericResponse.ResponseDataset.Tables[0], Convert.ToString(GenericResponse.ResponseDataset.Tables[1].Rows[0][0]));
                 }
                 else
                 {
@@ -1277,7 +1275,8 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
     /// Also store the file in the server for reference.
     /// </summary>
     /// <param name="dtCSVData"></param>
-    private void DownloadCSVFile(DataTable dtCSVData)
+    /// <param name="sApplnNos">Comma-separated application numbers, flagged exported once the file is written</param>
+    private void DownloadCSVFile(DataTable dtCSVData, string sApplnNos)
     {
         try
         {
@@ -1311,6 +1310,8 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
             // saved copy and the download hold the same content.
             if (BondResponse.ResponseStatus)
             {
+                BondsTransaction.UpdateConfirmedOrdersStatus(SessionManager.GetLoggedinUser.UserInfo.IPOWEBConString, sApplnNos);
+
                 //Call save as to get the file
                 Response.ClearContent();
                 Response.AddHeader("content-disposition", "attachment; filename=" + sFileName);
