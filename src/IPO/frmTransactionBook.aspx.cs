@@ -1020,8 +1020,7 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
                 {
                     DataRow dr = dtBondCancel.NewRow();
                     dr["nApplicationNo"] = Row.Cells[iColIndex_ApplicationNo].Text.ToString();
-                    // Index 4 is the bond code column, the same as iColIndex_IPOCode.
-                    dr["sBondCode"] = Row.Cells[4].Text.ToString();
+                    dr["sBondCode"] = Row.Cells[iColIndex_IPOCode].Text.ToString();
                     dr["dtStartDate"] = Row.Cells[iColIndex_StartDate].Text.ToString();
                     dr["dtEndDate"] = Row.Cells[iColIndex_EndDate].Text.ToString();
                     dtBondCancel.Rows.Add(dr);
