@@ -17,7 +17,7 @@ using FT.IPOBL;
 public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
 {
     // Grid Columns
-    private const Int32 iColIndex_ChkCanel = 0;
+    private const Int32 iColIndex_ChkCancel = 0;
     private const Int32 iColIndex_LnkModify = 1;
     private const Int32 iColIndex_LnkApplicationNo = 3;
     private const Int32 iColIndex_ApplicationNo = 2;
@@ -140,24 +140,24 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
     private void SetACLRestrictions()
     {
         //It checks That user has permission to cancel.
-        bool caneclAllowed = ACLManager.IsACLAllowed((int)ACLManager.BondUserFormsACLIndex.BondBidCancelAllowed);
+        bool cancelAllowed = ACLManager.IsACLAllowed((int)ACLManager.BondUserFormsACLIndex.BondBidCancelAllowed);
         bool modifyAllowed = ACLManager.IsACLAllowed((int)ACLManager.BondUserFormsACLIndex.BondBidModifyAllowed);
 
         bIsAllowedCBExport = ACLManager.IsACLAllowed((int)ACLManager.BondUserFormsACLIndex.BondTransactionExportConfirmedBids);
 
 
         //this will set columns visibility.
-        grdTransactionBook.Columns[iColIndex_ChkCanel].Visible = caneclAllowed; //column number 0 is cancel.
+        grdTransactionBook.Columns[iColIndex_ChkCancel].Visible = cancelAllowed; //column number 0 is cancel.
         // The cancel column and the cancel button follow the same right, so the button never shows
         // without the check boxes.
-        btnCancel.Visible = caneclAllowed;
+        btnCancel.Visible = cancelAllowed;
         grdTransactionBook.Columns[iColIndex_LnkModify].Visible = modifyAllowed; // column number 1 is modify.
 
         //button Export Confirm
         imgExportConfirmed.Visible = bIsAllowedCBExport;
     }
 
-    private bool SetWalkInACL()
+    private bool IsWalkInAllowed()
     {
         return ACLManager.IsACLAllowed((int)ACLManager.BondUserFormsACLIndex.BondWalkInAllowed);
     }
@@ -310,7 +310,7 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
                     lnkView.Enabled = false;
                 }
 
-                CheckBox cbCancel = (CheckBox)e.Row.Cells[iColIndex_ChkCanel].FindControl("chkCancel");
+                CheckBox cbCancel = (CheckBox)e.Row.Cells[iColIndex_ChkCancel].FindControl("chkCancel");
                 LinkButton lnkModify = (LinkButton)e.Row.Cells[iColIndex_LnkModify].FindControl("lnkModify");
 
 
@@ -321,8 +321,8 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
                     // Manual (walk-in) bids can only be modified or cancelled by users holding the
                     // walk-in right; the status and date rules below can still turn the controls
                     // off afterwards, never back on.
-                    lnkModify.Enabled = SetWalkInACL();
-                    cbCancel.Enabled = SetWalkInACL();
+                    lnkModify.Enabled = IsWalkInAllowed();
+                    cbCancel.Enabled = IsWalkInAllowed();
                 }
 
                 //Format Rate
@@ -473,13 +473,13 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
                 
                 string sEndDate = Convert.ToString(DataRowView["EndDate"]);
                 sEndDate = sEndDate.Replace("/", "-");
-                string sdd2 = sEndDate.Substring(0, sEndDate.IndexOf("-"));
-                string sMM2 = sEndDate.Substring(sEndDate.IndexOf("-") + 1, 2);
-                string syyyy2 = sEndDate.Substring(sEndDate.LastIndexOf("-") + 1);
+                string sdd = sEndDate.Substring(0, sEndDate.IndexOf("-"));
+                string sMM = sEndDate.Substring(sEndDate.IndexOf("-") + 1, 2);
+                string syyyy = sEndDate.Substring(sEndDate.LastIndexOf("-") + 1);
                 // Built as year, month, day; non-admin users lose Modify and Cancel once the end
                 // date is before the current time of day, while admins keep them for the whole end
                 // date, because the admin check compares dates only.
-                DateTime EndDate = new DateTime(Convert.ToInt32(syyyy2), Convert.ToInt32(sMM2), Convert.ToInt32(sdd2));
+                DateTime EndDate = new DateTime(Convert.ToInt32(syyyy), Convert.ToInt32(sMM), Convert.ToInt32(sdd));
 
                 if (GenericConfigManager.IsAdminUser)
                 {
@@ -575,12 +575,12 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
                 ddlPageSize.Items.Add("50");
                 ddlPageSize.AutoPostBack = true;
                 ddlPageSize.CssClass = "dropdownSize";
-                var selectedPageIndex = ddlPageSize.Items.FindByText(Convert.ToString(grdTransactionBook.PageSize));
+                var selectedPageSizeItem = ddlPageSize.Items.FindByText(Convert.ToString(grdTransactionBook.PageSize));
                 // If the current page size is not one of 10, 20 or 50, the list keeps its first
                 // entry selected.
-                if (selectedPageIndex != null)
+                if (selectedPageSizeItem != null)
                 {
-                    ddlPageSize.SelectedIndex = ddlPageSize.Items.IndexOf(selectedPageIndex);
+                    ddlPageSize.SelectedIndex = ddlPageSize.Items.IndexOf(selectedPageSizeItem);
                 }
                 // The page size list is created and wired in RowCreated so it is rebuilt on each
                 // postback before events fire; without that its change event would never be
@@ -933,7 +933,7 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
             // Action, link and flag columns are turned off so the spreadsheet holds only data
             // columns; the application number and manual-user columns stay, hidden by the style
             // set in RowDataBound.
-            grdTransactionBook.Columns[iColIndex_ChkCanel].Visible = false;
+            grdTransactionBook.Columns[iColIndex_ChkCancel].Visible = false;
             grdTransactionBook.Columns[iColIndex_LnkModify].Visible = false;
             grdTransactionBook.Columns[iColIndex_LnkApplicationNo].Visible = false;
             grdTransactionBook.Columns[iColIndex_EndDate].Visible = false;
@@ -1014,7 +1014,7 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
 
             foreach (GridViewRow Row in grdTransactionBook.Rows)
             {
-                CheckBox chk = (CheckBox)Row.Cells[iColIndex_ChkCanel].FindControl("chkCancel");
+                CheckBox chk = (CheckBox)Row.Cells[iColIndex_ChkCancel].FindControl("chkCancel");
 
                 if (chk.Checked)
                 {
