@@ -83,9 +83,9 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
                 // The bond from the query string is applied only when it is in the list, since
                 // setting SelectedValue to a value not in the list throws.
                 if (Request.QueryString.Get("sBondCode") != null
-                    && ddlBondCode.Items.FindByValue(Request.QueryString["sBondCode"].ToString()) != null)
+                    && ddlBondCode.Items.FindByValue(Request.QueryString["sBondCode"]) != null)
                 {
-                    ddlBondCode.SelectedValue = Request.QueryString["sBondCode"].ToString();
+                    ddlBondCode.SelectedValue = Request.QueryString["sBondCode"];
                 }
                 
                 // The first bind runs before the ACL columns are set; the column visibility still
@@ -315,7 +315,7 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
 
 
                 // Walkin Allowed/Not
-                bool bIsManual = Convert.ToBoolean(e.Row.Cells[iColIndex_IsManualUser].Text.ToString().ToLower());
+                bool bIsManual = Convert.ToBoolean(e.Row.Cells[iColIndex_IsManualUser].Text.ToLower());
                 if (bIsManual)
                 {
                     // Manual (walk-in) bids can only be modified or cancelled by users holding the
@@ -336,32 +336,32 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
                 } 
 
                 //Payment type is formatted
-                if (e.Row.Cells[iColIndex_Payment].Text.ToString().Trim() == (((int)ClientBankService.CLNTBANKGATEPAY)).ToString())
+                if (e.Row.Cells[iColIndex_Payment].Text.Trim() == ((int)ClientBankService.CLNTBANKGATEPAY).ToString())
                 {
                     e.Row.Cells[iColIndex_Payment].Text = "Payment Gateway";
                 }
 
-                if (e.Row.Cells[iColIndex_Payment].Text.ToString().Trim() == (((int)ClientBankService.CLNTBANKCHEQUE)).ToString())
+                if (e.Row.Cells[iColIndex_Payment].Text.Trim() == ((int)ClientBankService.CLNTBANKCHEQUE).ToString())
                 {
                     e.Row.Cells[iColIndex_Payment].Text = "Cheque";
                 }
                 //Lock reason changed to Locked
-                if (e.Row.Cells[iColIndex_ClientStatus].Text.ToString().Trim() == (((int)ClientStatus.CLIENTACTIVE)).ToString())
+                if (e.Row.Cells[iColIndex_ClientStatus].Text.Trim() == ((int)ClientStatus.CLIENTACTIVE).ToString())
                 {
                     e.Row.Cells[iColIndex_ClientStatus].Text = "Active";
                 }
 
-                if (e.Row.Cells[iColIndex_ClientStatus].Text.ToString().Trim() == (((int)ClientStatus.CLIENTSUSPEND)).ToString())
+                if (e.Row.Cells[iColIndex_ClientStatus].Text.Trim() == ((int)ClientStatus.CLIENTSUSPEND).ToString())
                 {
                     e.Row.Cells[iColIndex_ClientStatus].Text = "Suspended";
                 }
 
-                if (e.Row.Cells[iColIndex_ClientStatus].Text.ToString().Trim() == (((int)ClientStatus.CLIENTINACTIVE)).ToString())
+                if (e.Row.Cells[iColIndex_ClientStatus].Text.Trim() == ((int)ClientStatus.CLIENTINACTIVE).ToString())
                 {
                     e.Row.Cells[iColIndex_ClientStatus].Text = "Inactive";
                 }
 
-                if (e.Row.Cells[iColIndex_ClientStatus].Text.ToString().Trim() == (((int)ClientStatus.CLIENTLOCK)).ToString())
+                if (e.Row.Cells[iColIndex_ClientStatus].Text.Trim() == ((int)ClientStatus.CLIENTLOCK).ToString())
                 {
                     e.Row.Cells[iColIndex_ClientStatus].Text = "Locked";
                 }
@@ -370,56 +370,56 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
                 // Each status check compares the raw code, and the display texts written here
                 // never equal another code, so the order of these checks does not change the
                 // result.
-                if (e.Row.Cells[iColIndex_BidStatus].Text.ToString().Trim() == "P")
+                if (e.Row.Cells[iColIndex_BidStatus].Text.Trim() == "P")
                 {
                     e.Row.Cells[iColIndex_BidStatus].Text = "Pending";
                 }
-                if (e.Row.Cells[iColIndex_BidStatus].Text.ToString().Trim() == "PM")
+                if (e.Row.Cells[iColIndex_BidStatus].Text.Trim() == "PM")
                 {
                     e.Row.Cells[iColIndex_BidStatus].Text = "Pending Modified";
                 }
                 // Confirmed, cancelled, rejected and the other closed states all disable both
                 // Modify and Cancel; only pending states keep them, subject to the rules further
                 // down.
-                if (e.Row.Cells[iColIndex_BidStatus].Text.ToString().Trim() == "CF")
+                if (e.Row.Cells[iColIndex_BidStatus].Text.Trim() == "CF")
                 {
                     e.Row.Cells[iColIndex_BidStatus].Text = "Confirmed";
 
                     lnkModify.Enabled = false;
                     cbCancel.Enabled = false;
                 }
-                if (e.Row.Cells[iColIndex_BidStatus].Text.ToString().Trim() == "C")
+                if (e.Row.Cells[iColIndex_BidStatus].Text.Trim() == "C")
                 {
                     e.Row.Cells[iColIndex_BidStatus].Text = "Cancelled";
                     lnkModify.Enabled = false;
                     cbCancel.Enabled = false;
                 }
-                if (e.Row.Cells[iColIndex_BidStatus].Text.ToString().Trim() == "REJ")
+                if (e.Row.Cells[iColIndex_BidStatus].Text.Trim() == "REJ")
                 {
                     e.Row.Cells[iColIndex_BidStatus].Text = "Rejected";
                     lnkModify.Enabled = false;
                     cbCancel.Enabled = false;
 
                 }
-                if (e.Row.Cells[iColIndex_BidStatus].Text.ToString().Trim() == "CR")
+                if (e.Row.Cells[iColIndex_BidStatus].Text.Trim() == "CR")
                 {
                     e.Row.Cells[iColIndex_BidStatus].Text = "Cancellation Request";
                     lnkModify.Enabled = false;
                     cbCancel.Enabled = false;
                 }
-                if (e.Row.Cells[iColIndex_BidStatus].Text.ToString().Trim() == "UC")
+                if (e.Row.Cells[iColIndex_BidStatus].Text.Trim() == "UC")
                 {
                     e.Row.Cells[iColIndex_BidStatus].Text = "User Cancelled";
                     lnkModify.Enabled = false;
                     cbCancel.Enabled = false;
                 }
-                if (e.Row.Cells[iColIndex_BidStatus].Text.ToString().Trim() == "AC")
+                if (e.Row.Cells[iColIndex_BidStatus].Text.Trim() == "AC")
                 {
                     e.Row.Cells[iColIndex_BidStatus].Text = "Admin Cancelled";
                     lnkModify.Enabled = false;
                     cbCancel.Enabled = false;
                 }
-                if (e.Row.Cells[iColIndex_BidStatus].Text.ToString().Trim() == "EC")
+                if (e.Row.Cells[iColIndex_BidStatus].Text.Trim() == "EC")
                 {
                     e.Row.Cells[iColIndex_BidStatus].Text = "Exchange Cancelled";
                     lnkModify.Enabled = false;
@@ -427,7 +427,7 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
                 }
                 // A rejected cancellation request still blocks Modify but leaves the Cancel box as
                 // it is, so the user can ask to cancel again.
-                if (e.Row.Cells[iColIndex_BidStatus].Text.ToString().Trim() == "CREJ")
+                if (e.Row.Cells[iColIndex_BidStatus].Text.Trim() == "CREJ")
                 {
                     e.Row.Cells[iColIndex_BidStatus].Text = "Cancellation Rejected";
                     lnkModify.Enabled = false;
@@ -435,7 +435,7 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
                 // Once a bid has been exported, Modify and Cancel are always off, whatever the
                 // status; the pair check below repeats part of this for exported bids that are not
                 // yet confirmed.
-                if (e.Row.Cells[iColIndex_BidExportFlag].Text.ToString().Trim() == "Y")
+                if (e.Row.Cells[iColIndex_BidExportFlag].Text.Trim() == "Y")
                 {
 
                     lnkModify.Enabled = false;
@@ -447,7 +447,7 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
                  *           If BidStatus is 'Pending' or 'Pending Modify' and BidExportFlag is 'N', Allow:-'Modify' and 'Cancel' allowed, Not Overlapped
                  */
 
-                if (e.Row.Cells[iColIndex_BidExportFlag].Text.ToString().Trim() == "Y" && e.Row.Cells[iColIndex_BidConfirmFlag].Text.ToString().Trim() == "N")
+                if (e.Row.Cells[iColIndex_BidExportFlag].Text.Trim() == "Y" && e.Row.Cells[iColIndex_BidConfirmFlag].Text.Trim() == "N")
                 {
                     lnkModify.Enabled = false;
                     cbCancel.Enabled = false;
@@ -456,7 +456,7 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
 
                 // Read before the rewrites below because only the non-admin date check uses it;
                 // the cell holds the flag as text, so it is compared in lower case against "true".
-                string sExternal = e.Row.Cells[iColIndex_External].Text.ToString().ToLower();
+                string sExternal = e.Row.Cells[iColIndex_External].Text.ToLower();
 
                 // An inactive non-admin user can neither modify nor cancel any row; an admin never
                 // falls into this branch, so only the inactive-client rule below applies to
@@ -466,7 +466,7 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
                     lnkModify.Enabled = false;
                     cbCancel.Enabled = false;
                 }
-                else if (e.Row.Cells[iColIndex_ClientStatus].Text.ToString().Trim() == "Inactive")
+                else if (e.Row.Cells[iColIndex_ClientStatus].Text.Trim() == "Inactive")
                 {
                     lnkModify.Enabled = false;
                 }
@@ -825,7 +825,6 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
     {
         try
         {
-            GenericResponse GenericResponse = new GenericResponse();
             string sCancelBondXML = string.Empty;
             
             //Bond Cancellation
@@ -1019,10 +1018,10 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
                 if (chk.Checked)
                 {
                     DataRow dr = dtBondCancel.NewRow();
-                    dr["nApplicationNo"] = Row.Cells[iColIndex_ApplicationNo].Text.ToString();
-                    dr["sBondCode"] = Row.Cells[iColIndex_IPOCode].Text.ToString();
-                    dr["dtStartDate"] = Row.Cells[iColIndex_StartDate].Text.ToString();
-                    dr["dtEndDate"] = Row.Cells[iColIndex_EndDate].Text.ToString();
+                    dr["nApplicationNo"] = Row.Cells[iColIndex_ApplicationNo].Text;
+                    dr["sBondCode"] = Row.Cells[iColIndex_IPOCode].Text;
+                    dr["dtStartDate"] = Row.Cells[iColIndex_StartDate].Text;
+                    dr["dtEndDate"] = Row.Cells[iColIndex_EndDate].Text;
                     dtBondCancel.Rows.Add(dr);
                 }
             }
@@ -1223,8 +1222,6 @@ public partial class IPO_frmTransactionBook : FT.BasePage, IRequiresSessionState
                 sGroupId = SessionManager.GetLoggedinUser.GroupId;
                 sClientId = SessionManager.GetLoggedinUser.UserId;
             }
-
-            GenericResponse = new GenericResponse();
 
             // bManualOnly is set false above and never changed, so this block always runs;
             // confirmed orders are only fetched for admins.
